@@ -67,6 +67,7 @@ namespace Torvoza.Eip
             this.billListController.Bill = this;
             this.billListController.ReportControl = this.reportControl1;
             this.billListController.IsAddSelectField = true;
+            this.Load += delegate { ShowData(billID); xtraTabControl1.SelectedTabPageIndex = 1; };
         }
         private void reportControl1_FocusedRowChanged(object sender, EventArgs e)
         {
@@ -269,10 +270,6 @@ namespace Torvoza.Eip
                                         dr["ID"] = BillID;
                                         dtError.Rows.Add(dr);
                                         frmWait.SetProgressValue();
-                                        // The progress bar is advanced twice for this failure
-                                        // path, so with several such failures the bar reaches its
-                                        // end before every row is processed.
-                                        frmWait.SetProgressValue();
                                         continue;
                                     }
                                 }
@@ -342,16 +339,16 @@ namespace Torvoza.Eip
         private void ToolbarSave_Click(object sender, ItemClickEventArgs e)
         {
 
-            // An empty date editor reads as DateTime.MinValue, so this order comparison runs
-            // before the emptiness check and only compares real dates when both are filled.
-            if (dateLapseDate.DateTime < dateTakeEffectDate.DateTime)
-            {
-                BusinessCommon.ShowMessage("生效日期不能大于失效日期！！！", "");
-                return;
-            }
             if (dateLapseDate.Text=="" || dateTakeEffectDate.Text=="")
             {
                 BusinessCommon.ShowMessage("生效日期或失效日期不能为空！！！", "");
+                return;
+            }
+            // An empty date editor reads as DateTime.MinValue, so the emptiness check runs first
+            // and this order comparison only compares real dates when both are filled.
+            if (dateLapseDate.DateTime < dateTakeEffectDate.DateTime)
+            {
+                BusinessCommon.ShowMessage("生效日期不能大于失效日期！！！", "");
                 return;
             }
             ///把为空的行删除
@@ -1523,9 +1520,8 @@ namespace Torvoza.Eip
                         return;
                     }
 
-                    // The progress length is LastRowNum - 1; with a header at row 0 and data in
-                    // rows 1..5 that gives 4 steps for 5 data rows.
-                    forwait.ProgressBarLength = sheet.LastRowNum - 1;
+                    // One step per data row: rows FirstRowNum + 1 to LastRowNum.
+                    forwait.ProgressBarLength = sheet.LastRowNum - sheet.FirstRowNum;
 
                     Hashtable hstNames = new Hashtable();
 

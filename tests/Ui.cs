@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Torvoza.Eip;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace LuckyBagRule.Tests
+{
+    /// <summary>
+    /// Starts the form as the program does, on a working file of its own, and answers the
+    /// message boxes and dialogs it opens, in order, as a user would.
+    /// </summary>
+    public sealed class Ui : IDisposable
+    {
+        public readonly LuckyBagRuleForm Form;
+        public readonly List<string> Messages = new List<string>();
+        readonly Queue<Action<Form>> answers = new Queue<Action<Form>>();
+        readonly Timer timer = new Timer { Interval = 30 };
+        readonly HashSet<Form> handled = new HashSet<Form>();
+        readonly string workFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".work.xml");
+
+        public Ui(string userId = "001", string billID = null)
+        {
+            Assert.True(Program.SignIn(userId, workFile));
+            Form = billID == null ? new LuckyBagRuleForm() : new LuckyBagRuleForm(billID);
+            Form.Show();
+            Application.DoEvents();
+            timer.Tick += delegate { AnswerOpenForms(); };
+            timer.Start();
+        }
+
+        /// <summary>Queues the answer to the next message box: the button's text ("Yes", "No", "OK").</summary>
+        public Ui Answer(params string[] buttons)
+        {
+            foreach (string b in buttons)
+            {
+                string button = b;
+                answers.Enqueue(f => f.Controls.OfType<Button>().First(x => x.Text == button).PerformClick());
+            }
+            return this;
+        }
+
+        /// <summary>Queues what the user does in the next dialog.</summary>
+        public Ui Dialog(Action<Form> act)
+        {
+            answers.Enqueue(act);
+            return this;
+        }
+
+        void AnswerOpenForms()
+        {
+            foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+            {
+                if (f == Form || !f.Modal || handled.Contains(f) || !f.Visible) continue;
+                handled.Add(f);
+                FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                Messages.Add(text != null ? (string)text.GetValue(f) : f.Text);
+                if (answers.Count == 0)
+                {
+                    f.Close();
+                    continue;
+                }
+                answers.Dequeue()(f);
+            }
+        }
+
+        public static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true).First();
+        }
+
+        public T Field<T>(string name)
+        {
+            return (T)typeof(LuckyBagRuleForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
+        }
+
+        public void Dispose()
+        {
+            timer.Stop();
+            Form.Close();
+            Form.Dispose();
+            File.Delete(workFile);
+        }
+    }
+}
