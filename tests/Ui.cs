@@ -4,6 +4,10 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using DevExpress.XtraBars;
+using DevExpress.XtraGrid.Views.Grid;
+using Torvoza.Controls;
+using Torvoza.Core;
 using Torvoza.Eip;
 using Xunit;
 
@@ -67,6 +71,48 @@ namespace LuckyBagRule.Tests
                 }
                 answers.Dequeue()(f);
             }
+        }
+
+        /// <summary>Clicks a toolbar item as the user does.</summary>
+        public void Click(ToolbarItems item)
+        {
+            Item(item).PerformClick();
+            Application.DoEvents();
+        }
+
+        public BarItem Item(ToolbarItems item)
+        {
+            return Field<ToolbarManager>("_BarManager").GetBarItem(item);
+        }
+
+        public string Status(StatusbarItems item)
+        {
+            return Field<ToolbarManager>("_BarManager").GetBarItem(item).Caption;
+        }
+
+        /// <summary>Presses a key in the grid (the view's own key handling).</summary>
+        public static void Key(GridView view, Keys key)
+        {
+            typeof(GridView).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, new object[] { new KeyEventArgs(key) });
+            Application.DoEvents();
+        }
+
+        /// <summary>Types a character into the focused cell.</summary>
+        public static void Type(GridView view, char c)
+        {
+            typeof(GridView).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, new object[] { new KeyPressEventArgs(c) });
+            Application.DoEvents();
+        }
+
+        /// <summary>Opens the cell's editor, enters the value and leaves it.</summary>
+        public static void SetCell(GridView view, int row, string field, object value)
+        {
+            view.FocusedRowHandle = row;
+            view.FocusedColumn = view.Columns[field];
+            view.ShowEditor();
+            view.EditingValue = value;
+            view.PostEditor();
+            Application.DoEvents();
         }
 
         public static T Find<T>(Control parent, string name) where T : Control

@@ -14,7 +14,7 @@ namespace Torvoza.Core
         /// <summary>Starts the server: seed ServerSeed.xml beside the Stubs assembly, data kept in workFile.</summary>
         public static void Connect(string workFile)
         {
-            string seed = Path.Combine(Path.GetDirectoryName(typeof(AppServer).Assembly.Location), "ServerSeed.xml");
+            string seed = Path.Combine(Path.GetDirectoryName(new Uri(typeof(AppServer).Assembly.CodeBase).LocalPath), "ServerSeed.xml");
             _Server = new AppServer(seed, workFile);
         }
 
