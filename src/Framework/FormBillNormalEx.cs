@@ -50,6 +50,8 @@ namespace Torvoza.Eip
             barStatus = new Bar();
             barStatus.Name = "barStatus";
             barStatus.Dock = DockStyle.Bottom;
+            //换行排列（设在 Dock 之后）：Mono 的溢出布局会把放不下的项画在左端，叠在其它项上
+            barNavigation.LayoutStyle = barStatus.LayoutStyle = ToolStripLayoutStyle.Flow;
 
             //停靠按 Z 序倒序进行：先加入的填充控件最后停靠，占据两条工具栏之间的区域
             SuspendLayout();
