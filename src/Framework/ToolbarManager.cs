@@ -20,7 +20,7 @@ namespace Torvoza.Controls
         private readonly Dictionary<ToolbarItems, BarItem> _Items = new Dictionary<ToolbarItems, BarItem>();
         private readonly Dictionary<StatusbarItems, BarItem> _StatusItems = new Dictionary<StatusbarItems, BarItem>();
         //调用方要求的可用状态；无权限的按钮不论要求如何都不可用
-        private readonly Dictionary<ToolbarItems, bool> _Wanted = new Dictionary<ToolbarItems, bool>();
+        private readonly Dictionary<ToolbarItems, bool> _Wanted = new Dictionary<ToolbarItems, bool> { { ToolbarItems.CancelBill, false } };
         private readonly HashSet<ToolbarItems> _Refused = new HashSet<ToolbarItems>();
         private EditStatus _Status = EditStatus.FormFocus;
 
@@ -94,7 +94,7 @@ namespace Torvoza.Controls
         }
 
         /// <summary>
-        /// 浏览状态可新增、修改、删除、审核、复制；编辑状态只可保存、撤消（导入与取消由窗体控制）
+        /// 浏览状态可新增、修改、删除、审核、复制；编辑状态只可保存、撤消，取消不可用（导入与浏览时的取消由窗体控制；取消起初不可用）
         /// </summary>
         public void SetBarItemStatus(EditStatus status)
         {
@@ -107,6 +107,10 @@ namespace Torvoza.Controls
             foreach (ToolbarItems item in EditItems)
             {
                 SetBarItemEnable(item, !browse);
+            }
+            if (!browse)
+            {
+                SetBarItemEnable(ToolbarItems.CancelBill, false);
             }
             //窗体直接设置 Enabled 的按钮（导入）随后也在这里重新受权限约束
             foreach (ToolbarItems item in _Refused)
