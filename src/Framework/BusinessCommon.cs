@@ -131,13 +131,14 @@ namespace Torvoza.Eip
         }
 
         /// <summary>
-        /// 工具栏按钮 X 需要权限 模块ID+X（如 LuckyBagRulePost）
+        /// 工具栏按钮 X 需要权限 模块ID+X（如 LuckyBagRulePost）；撤消只结束已允许的编辑，不受权限限制
+        /// （模块ID+Cancel 是单据“取消”的权限）
         /// </summary>
         public static void SetAccessRight(ToolbarManager barManager, string moduleID)
         {
             foreach (ToolbarItems item in System.Enum.GetValues(typeof(ToolbarItems)))
             {
-                if (barManager.GetBarItem(item) != null)
+                if (barManager.GetBarItem(item) != null && item != ToolbarItems.Cancel)
                 {
                     barManager.SetBarItemAccessRight(item, IsHaveRight(moduleID + item));
                 }
