@@ -122,11 +122,31 @@ namespace DevExpress.XtraEditors
             Inner = inner;
             inner.Dock = DockStyle.Fill;
             Controls.Add(inner);
-            DataBindings.CollectionChanged += delegate
+            DataBindings.CollectionChanged += (s, e) =>
             {
-                foreach (Binding b in DataBindings)
+                Binding b = e.Element as Binding;
+                if (b == null)
                 {
-                    b.DataSourceUpdateMode = DataSourceUpdateMode.Never;
+                    return;
+                }
+                b.DataSourceUpdateMode = DataSourceUpdateMode.Never;
+                // Mono leaves the editor as it was when the table empties, and (when the table was empty at
+                // binding time) when the current row changes
+                DataTable table = b.DataSource as DataTable;
+                if (table != null)
+                {
+                    table.DefaultView.ListChanged += (o, c) =>
+                    {
+                        BindingManagerBase bm = b.BindingManagerBase;
+                        if (bm != null && bm.Count == 0)
+                        {
+                            EditValue = null;
+                        }
+                        else if (bm != null && c.ListChangedType == ListChangedType.ItemChanged && c.NewIndex == bm.Position)
+                        {
+                            b.ReadValue();
+                        }
+                    };
                 }
             };
         }
