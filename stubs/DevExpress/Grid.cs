@@ -205,21 +205,6 @@ namespace DevExpress.XtraGrid.Columns
         public GridColumnSummaryItem SummaryItem { get; }
         public AppearanceObject AppearanceCell { get; }
 
-        /// <summary>Position among the visible columns; -1 when hidden (setting -1 hides the column).</summary>
-        public int VisibleIndex
-        {
-            get { return !visible || View == null ? -1 : View.Columns.Where(c => c.Visible).ToList().IndexOf(this); }
-            set
-            {
-                visible = value >= 0;
-                if (View != null && visible)
-                {
-                    View.Columns.MoveTo(this, value);
-                }
-                Notify();
-            }
-        }
-
         internal void SetWidth(int value) { width = value; }
 
         void Notify()
@@ -241,20 +226,6 @@ namespace DevExpress.XtraGrid.Columns
         }
 
         public int Count { get { return List.Count; } }
-
-        internal void MoveTo(GridColumn column, int visibleIndex)
-        {
-            List.Remove(column);
-            int i = 0, seen = 0;
-            for (; i < List.Count; i++)
-            {
-                if (List[i].Visible && seen++ == visibleIndex)
-                {
-                    break;
-                }
-            }
-            List.Insert(i, column);
-        }
 
         public IEnumerator<GridColumn> GetEnumerator() { return List.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return List.GetEnumerator(); }
@@ -447,17 +418,6 @@ namespace DevExpress.XtraGrid.Views.Grid
             return row == null || !row.Table.Columns.Contains(fieldName) ? null : row[fieldName];
         }
 
-        public void SetRowCellValue(int rowHandle, string fieldName, object value)
-        {
-            DataRow row = GetDataRow(rowHandle);
-            if (row == null || !row.Table.Columns.Contains(fieldName))
-            {
-                return;
-            }
-            row[fieldName] = value ?? DBNull.Value;
-            CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(rows.IndexOf(row), Columns[fieldName], value));
-        }
-
         public object GetFocusedRowCellValue(string fieldName)
         {
             return GetRowCellValue(focused, fieldName);
@@ -483,11 +443,6 @@ namespace DevExpress.XtraGrid.Views.Grid
                 return d.ToString(d.TimeOfDay == TimeSpan.Zero ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm:ss");
             }
             return value == null || value == DBNull.Value ? "" : Convert.ToString(value);
-        }
-
-        public void RefreshData()
-        {
-            RefreshRows();
         }
 
         public void DeleteRow(int rowHandle)
@@ -679,12 +634,6 @@ namespace DevExpress.XtraGrid.Views.Grid
                 selected.Add(row);
                 Sync();
             }
-        }
-
-        public void ClearSelection()
-        {
-            selected.Clear();
-            Sync();
         }
 
         void MoveRow(int delta, bool extend)
