@@ -160,7 +160,7 @@ namespace LuckyBagRule.Tests
                 DevGridView bags = Bags(ui), parts = Parts(ui);
                 ui.Click(ToolbarItems.Modify);
                 bags.FocusedRowHandle = 0;
-                bags.SelectRow(1);
+                Ui.Key(bags, Keys.Shift | Keys.Down);
                 ui.Answer("No");
                 Ui.Key(bags, Keys.Control | Keys.Delete);
                 Assert.Equal("FD001,FD002", Rows(bags, "Goods_No"));
@@ -169,7 +169,7 @@ namespace LuckyBagRule.Tests
                 Assert.Equal("是否删除选中的行？", ui.Messages.Last());
                 Assert.Equal("", Rows(bags, "Goods_No"));
                 Assert.Equal(1, bags.RowCount);
-                Assert.Equal(0, ((DataTable)parts.GridControl.DataSource).Select().Length);
+                Assert.Empty(((DataTable)parts.GridControl.DataSource).Select());
                 Ui.SetCell(bags, 0, "Goods_No", "FD003");
                 bags.FocusedColumn = bags.Columns["Goods_Name"];
                 Ui.Key(bags, Keys.Down);
@@ -219,7 +219,7 @@ namespace LuckyBagRule.Tests
             Assert.False(ConvertService.ConvertToBool(DBNull.Value) || ConvertService.ConvertToBool("no"));
             Assert.True(ConvertService.ConvertToBool("1") && ConvertService.ConvertToBool("True"));
             Assert.Equal("FD001 a,", GenericCommon.ConvertSBCCaseToDBCCase("ＦＤ００１　ａ，"));
-            Assert.Equal(0, GenericCommon.GetDataTableSelectData(null, "Select").Rows.Count);
+            Assert.Empty(GenericCommon.GetDataTableSelectData(null, "Select").Rows);
             using (Ui ui = new Ui())
             {
                 Assert.True(BusinessCommon.BillCheckIsPosed("LuckyBagRule", "LuckyBagRuleID", "LB202611200001", true));
