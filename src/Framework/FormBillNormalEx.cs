@@ -86,6 +86,38 @@ namespace Torvoza.Eip
             get { return ""; }
         }
 
+        /// <summary>
+        /// A TableLayoutPanel cell given to two controls goes as in .NET: the control added last keeps it and the
+        /// other moves to the next free cell (Mono does the reverse, squeezing the form's bag grid into the button row).
+        /// </summary>
+        protected override void OnLoad(System.EventArgs e)
+        {
+            foreach (TableLayoutPanel panel in Panels(this))
+            {
+                var taken = new System.Collections.Generic.HashSet<int>();
+                for (int i = panel.Controls.Count - 1; i >= 0; i--)
+                {
+                    TableLayoutPanelCellPosition p = panel.GetCellPosition(panel.Controls[i]);
+                    int cell = p.Row * panel.ColumnCount + p.Column;
+                    while (p.Row >= 0 && p.Column >= 0 && !taken.Add(cell))
+                    {
+                        cell++;
+                        panel.SetCellPosition(panel.Controls[i], new TableLayoutPanelCellPosition(cell % panel.ColumnCount, cell / panel.ColumnCount));
+                    }
+                }
+            }
+            base.OnLoad(e);
+        }
+
+        private static System.Collections.Generic.IEnumerable<TableLayoutPanel> Panels(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (c is TableLayoutPanel) yield return (TableLayoutPanel)c;
+                foreach (TableLayoutPanel p in Panels(c)) yield return p;
+            }
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing)

@@ -119,14 +119,31 @@ namespace DevExpress.XtraEditors
             SetStyle(ControlStyles.Selectable, false);
             this.properties = properties;
             properties.Changed += delegate { ApplyProperties(); };
+            // an emptied bound table empties the editor (Mono keeps showing the removed row)
+            DataBindings.CollectionChanged += (s, e) => { DataTable t = e.Element is Binding ? ((Binding)e.Element).DataSource as DataTable : null; if (t != null) t.TableCleared += delegate { EditValue = null; }; };
             Inner = inner;
             inner.Dock = DockStyle.Fill;
             Controls.Add(inner);
-            DataBindings.CollectionChanged += delegate
+            DataBindings.CollectionChanged += (s, e) =>
             {
-                foreach (Binding b in DataBindings)
+                Binding b = e.Element as Binding;
+                if (b == null)
                 {
-                    b.DataSourceUpdateMode = DataSourceUpdateMode.Never;
+                    return;
+                }
+                b.DataSourceUpdateMode = DataSourceUpdateMode.Never;
+                // Mono does not push a later change of the current row when the table was empty at binding time
+                DataTable table = b.DataSource as DataTable;
+                if (table != null)
+                {
+                    table.ColumnChanged += (o, c) =>
+                    {
+                        BindingManagerBase bm = b.BindingManagerBase;
+                        if (c.Column.ColumnName == b.BindingMemberInfo.BindingField && bm != null && bm.Position >= 0 && ((DataRowView)bm.Current).Row == c.Row)
+                        {
+                            b.ReadValue();
+                        }
+                    };
                 }
             };
         }
