@@ -13,7 +13,7 @@ using Xunit;
 
 namespace LuckyBagRule.Tests
 {
-    static class U
+    static class RuleUi
     {
         public static GridView List(this Ui ui) { return ui.Field<Torvoza.Report.Core.ReportControl>("reportControl1").GridView; }
         public static DevGridView Bags(this Ui ui) { return ui.Field<DevGridView>("gvGoodsDetail"); }
@@ -100,13 +100,13 @@ namespace LuckyBagRule.Tests
                 Assert.Equal(id, ui.Id());
                 Assert.Equal(id, ui.List().GetFocusedRowCellValue("单号"));
                 Assert.Equal(4, ui.List().RowCount);
-                DataSet ds = U.Rule(id);
-                Assert.Equal("M-1 001 False", U.Rows(ds.Tables[0], "Manual_ID Operator Posted"));
-                Assert.Equal("FD001 新年福袋A", U.Rows(ds.Tables[1], "Goods_No Goods_Name"));
-                Assert.Equal("FD001 G1003 手套 3", U.Rows(ds.Tables[2], "LuckyBagGoods_No Goods_No Goods_Name Quantity"));
+                DataSet ds = RuleUi.Rule(id);
+                Assert.Equal("M-1 001 False", RuleUi.Rows(ds.Tables[0], "Manual_ID Operator Posted"));
+                Assert.Equal("FD001 新年福袋A", RuleUi.Rows(ds.Tables[1], "Goods_No Goods_Name"));
+                Assert.Equal("FD001 G1003 手套 3", RuleUi.Rows(ds.Tables[2], "LuckyBagGoods_No Goods_No Goods_Name Quantity"));
                 Assert.Equal("001/管理员", ui.Status(StatusbarItems.OperatorCaption));
                 Assert.NotEqual("", ui.Status(StatusbarItems.InputDateCaption));
-                Assert.Equal("001 新增 新增状态|001 保存 " + id, U.Log(2));
+                Assert.Equal("001 新增 新增状态|001 保存 " + id, RuleUi.Log(2));
             }
         }
 
@@ -120,7 +120,7 @@ namespace LuckyBagRule.Tests
                 ui.Click(ToolbarItems.Modify);
                 ui.Set("txtRemark", "改过");
                 ui.Click(ToolbarItems.Save);
-                Assert.Equal("改过 001", U.Rows(U.Rule("LB202612010001").Tables[0], "Remark ModifyOperator"));
+                Assert.Equal("改过 001", RuleUi.Rows(RuleUi.Rule("LB202612010001").Tables[0], "Remark ModifyOperator"));
                 Assert.Equal("001/管理员", ui.Status(StatusbarItems.ModifyOperatorCaption));
                 Assert.NotEqual("", ui.Status(StatusbarItems.ModifyDateCaption));
                 ui.Click(ToolbarItems.Modify);
@@ -128,9 +128,9 @@ namespace LuckyBagRule.Tests
                 Ui.SetCell(ui.Comps(), 0, "Quantity", "7");
                 ui.Answer("Yes").Click(ToolbarItems.Cancel);
                 Assert.Equal("改过", ui.Field<MemoEdit>("txtRemark").Text);
-                Assert.Equal("1,2", U.Col(ui.Comps(), "Quantity"));
+                Assert.Equal("1,2", RuleUi.Col(ui.Comps(), "Quantity"));
                 Assert.False(ui.Item(ToolbarItems.Save).Enabled);
-                Assert.Equal("001 修改 LB202612010001|001 保存 LB202612010001|001 修改 LB202612010001", U.Log(3));
+                Assert.Equal("001 修改 LB202612010001|001 保存 LB202612010001|001 修改 LB202612010001", RuleUi.Log(3));
                 Agent.LuckyBagRule.Post("LB202612010001", "002");
                 ui.Click(ToolbarItems.Modify);
                 Assert.Equal("单据已审核，不能进行此操作！", ui.Messages.Last());
@@ -151,13 +151,13 @@ namespace LuckyBagRule.Tests
                 ui.Tick(false, 0);
                 ui.Focus(2);
                 ui.Answer("Yes").Click(ToolbarItems.Delete);
-                Assert.Equal("LB202611200001,LB202612010001", U.Col(ui.List(), "单号"));
+                Assert.Equal("LB202611200001,LB202612010001", RuleUi.Col(ui.List(), "单号"));
                 ui.Tick(true, 0, 1);
                 ui.Answer("Yes", "OK").Click(ToolbarItems.Delete);
                 Assert.Equal("批量删除成功!", ui.Messages.Last());
-                Assert.Equal("LB202611200001", U.Col(ui.List(), "单号"));
-                Assert.Equal(0, U.Rule("LB202612010001").Tables[2].Rows.Count + U.Rule("LB202612050001").Tables[0].Rows.Count);
-                Assert.Equal("001 删除 LB202612050001|001 删除 LB202612010001", U.Log(2));
+                Assert.Equal("LB202611200001", RuleUi.Col(ui.List(), "单号"));
+                Assert.Equal(0, RuleUi.Rule("LB202612010001").Tables[2].Rows.Count + RuleUi.Rule("LB202612050001").Tables[0].Rows.Count);
+                Assert.Equal("001 删除 LB202612050001|001 删除 LB202612010001", RuleUi.Log(2));
             }
         }
 
@@ -171,14 +171,14 @@ namespace LuckyBagRule.Tests
                 ui.Answer("Yes").Click(ToolbarItems.Post);
                 Assert.True(ui.Field<CheckEdit>("chkPosted").Checked);
                 Assert.Equal("001/管理员", ui.Status(StatusbarItems.PosterCaption));
-                Assert.Equal("001 审核 LB202612010001", U.Log(1));
+                Assert.Equal("001 审核 LB202612010001", RuleUi.Log(1));
                 ui.Tick(true, 0);
                 ui.Focus(2);
                 ui.Answer("Yes", "OK").Click(ToolbarItems.Post);
                 Assert.Equal("单据已审核，不能进行此操作！", ui.Messages.Last());
                 ui.Tick(true, 1, 2);
                 string failed = null;
-                ui.Answer("Yes").Dialog(f => { failed = U.Shown(f); f.Close(); }).Answer("OK").Click(ToolbarItems.Post);
+                ui.Answer("Yes").Dialog(f => { failed = RuleUi.Shown(f); f.Close(); }).Answer("OK").Click(ToolbarItems.Post);
                 Assert.Equal(new[] { "请确定是否批量审核", "审核失败列表", "批量审核成功!" }, ui.Messages.Skip(3));
                 Assert.Equal("LB202611200001,LB202612010001", failed);
                 Assert.True(Agent.Generic.IsPosted("LuckyBagRule", "LuckyBagRuleID", "LB202612050001"));
@@ -201,15 +201,15 @@ namespace LuckyBagRule.Tests
                 Assert.True(ui.Field<CheckEdit>("checkCancel").Checked);
                 Assert.Equal("001/管理员", ui.Status(StatusbarItems.CancelBillOperatorCaption));
                 Assert.NotEqual("", ui.Status(StatusbarItems.CancelBillDateCaption));
-                Assert.Equal("True 001", U.Rows(U.Rule("LB202611200001").Tables[0], "Cancel CancelUser"));
+                Assert.Equal("True 001", RuleUi.Rows(RuleUi.Rule("LB202611200001").Tables[0], "Cancel CancelUser"));
                 ui.Answer("Yes", "Yes").Click(ToolbarItems.Copy);
                 string id = "LB" + DateTime.Now.ToString("yyyyMMdd") + "0001";
                 Assert.Equal(id, ui.List().GetFocusedRowCellValue("单号"));
                 Assert.Equal(id, ui.Id());
-                DataSet ds = U.Rule(id);
-                Assert.Equal("SD-1120 False False 001", U.Rows(ds.Tables[0], "Manual_ID Posted Cancel Operator"));
-                Assert.Equal("FD001 G1001 1,FD001 G1002 1", U.Rows(ds.Tables[2], "LuckyBagGoods_No Goods_No Quantity"));
-                Assert.Equal("001 取消福袋 LB202611200001|001 复制 LB202611200001", U.Log(2));
+                DataSet ds = RuleUi.Rule(id);
+                Assert.Equal("SD-1120 False False 001", RuleUi.Rows(ds.Tables[0], "Manual_ID Posted Cancel Operator"));
+                Assert.Equal("FD001 G1001 1,FD001 G1002 1", RuleUi.Rows(ds.Tables[2], "LuckyBagGoods_No Goods_No Quantity"));
+                Assert.Equal("001 取消福袋 LB202611200001|001 复制 LB202611200001", RuleUi.Log(2));
                 ui.Focus(2);
                 ui.Click(ToolbarItems.Copy);
                 Assert.Equal("不能复制非当前用户制作的单!", ui.Messages.Last());
@@ -225,7 +225,7 @@ namespace LuckyBagRule.Tests
             Assert.Contains("不能重复审核", Assert.ThrowsAny<Exception>(() => Agent.LuckyBagRule.Post("LB202611200001", "001")).Message);
             Assert.Contains("未审核，不能取消", Assert.ThrowsAny<Exception>(() => Agent.LuckyBagRule.Cancel("LB202612010001", "001")).Message);
             Assert.Contains("已审核，不能删除", Assert.ThrowsAny<Exception>(() => Agent.LuckyBagRule.DeleteByID("LB202611200001", "001")).Message);
-            Assert.Equal(1, U.Rule("LB202611200001").Tables[0].Rows.Count);
+            Assert.Equal(1, RuleUi.Rule("LB202611200001").Tables[0].Rows.Count);
             File.Delete(file);
         }
     }
