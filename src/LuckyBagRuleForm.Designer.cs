@@ -417,7 +417,7 @@ namespace Torvoza.Eip
             this.tableLayoutPanel2.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
             this.tableLayoutPanel2.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Absolute, 20F));
             this.tableLayoutPanel2.Controls.Add(this.panel2, 1, 0);
-            this.tableLayoutPanel2.Controls.Add(this.dgLuckyGoods, 0, 1);
+            this.tableLayoutPanel2.Controls.Add(this.dgLuckyGoods, 1, 1);
             this.tableLayoutPanel2.Controls.Add(this.dgGoodsDetail, 0, 1);
             this.tableLayoutPanel2.Dock = System.Windows.Forms.DockStyle.Fill;
             this.tableLayoutPanel2.Location = new System.Drawing.Point(0, 119);
