@@ -274,6 +274,7 @@ namespace Torvoza.Eip
                                     }
                                 }
                                 Agent.LuckyBagRule.Post(BillID, GlobalObject.UserID);
+                                BusinessCommon.RecordOperateLogData((short)0, FileName, ModuleName, "审核", BillID, "");
                                 blnPublishSucess = true;
                                 frmWait.SetProgressValue();
                             }
@@ -361,13 +362,13 @@ namespace Torvoza.Eip
             // Detail rows with a quantity below 1 or an empty goods number are marked deleted
             // before the row-count check, so a rule whose only rows are blank fails with the
             // "enter goods detail" message rather than saving empty lines.
-            DataRow[] rows = _DsMain.Tables[GOODDETAILTABLE].Select("Quantity < 1 or Goods_No =''");
+            DataRow[] rows = _DsMain.Tables[GOODDETAILTABLE].Select("ISNULL(Quantity,0) < 1 or ISNULL(Goods_No,'') =''");
             foreach (DataRow row in rows) row.Delete();
 
             gvGoodsDetail.PostEditor();
             BindingContext[_DsMain.Tables["LuckyBagRule"]].EndCurrentEdit();
 
-            if (_DsMain.Tables[GOODDETAILTABLE].Rows.Count < 1)
+            if (_DsMain.Tables[GOODDETAILTABLE].Select().Length < 1)
             {
                 BusinessCommon.ShowMessage("请录入货品明细！！！", "");
                 return;
@@ -927,6 +928,7 @@ namespace Torvoza.Eip
             SetControlStatus(this.CurrentEditStatus);
 
             SetGridViewState(0);
+            ShowData("");
 
             xtraTabControl1.SelectedTabPageIndex = 0;
 
@@ -1281,6 +1283,9 @@ namespace Torvoza.Eip
                 barManager.GetBarItem(StatusbarItems.PosterCaption).Caption = "";
                 //审核日期
                 barManager.GetBarItem(StatusbarItems.PostDateCaption).Caption = "";
+                //修改人 修改日期
+                barManager.GetBarItem(StatusbarItems.ModifyOperatorCaption).Caption = "";
+                barManager.GetBarItem(StatusbarItems.ModifyDateCaption).Caption = "";
 
                 // 取消人 和 日期
                 if (barManager.GetBarItem(StatusbarItems.CancelBillOperatorCaption) != null)

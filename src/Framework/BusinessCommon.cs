@@ -62,6 +62,11 @@ namespace Torvoza.Eip
         /// </summary>
         public static bool BillCheckIsPosed(string table, string idField, string id, bool posted)
         {
+            if (!Agent.Generic.BillExists(table, id))
+            {
+                ShowMessage("单据[" + id + "]不存在！", "");
+                return false;
+            }
             bool isPosted = Agent.Generic.IsPosted(table, idField, id);
             if (isPosted == posted)
             {
