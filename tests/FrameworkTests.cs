@@ -55,6 +55,9 @@ namespace LuckyBagRule.Tests
             using (Ui ui = new Ui())
             {
                 Assert.Equal("111001100", Tb(ui));
+                ui.Click(ToolbarItems.Modify);
+                ui.Answer("Yes").Click(ToolbarItems.Post);
+                Assert.Equal(new[] { "单据[]不存在", "是否确认审核？", "单据[]不存在" }, ui.Messages);
                 ui.Click(ToolbarItems.New);
                 Assert.Equal("000110001", Tb(ui));
                 Undo(ui);

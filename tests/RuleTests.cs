@@ -87,6 +87,7 @@ namespace LuckyBagRule.Tests
                 ui.Set("dateLapseDate", new DateTime(2027, 2, 1));
                 ui.Click(ToolbarItems.Save);
                 ui.Set("dateLapseDate", new DateTime(2027, 4, 1));
+                ui.Press("btnAdd");
                 ui.Click(ToolbarItems.Save);
                 ui.Press("btnAdd");
                 Ui.SetCell(ui.Comps(), 0, "Goods_No", "g1003");

@@ -64,7 +64,7 @@ namespace Torvoza.Eip
         {
             if (!Agent.Generic.BillExists(table, id))
             {
-                ShowMessage("单据[" + id + "]不存在！", "");
+                ShowMessage(string.Format("单据[{0}]不存在", id), "");
                 return false;
             }
             bool isPosted = Agent.Generic.IsPosted(table, idField, id);
