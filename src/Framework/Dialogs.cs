@@ -22,7 +22,7 @@ namespace Torvoza.Eip.Controls
         /// <summary>A bottom panel holding the given buttons from the right.</summary>
         public static Panel ButtonPanel(Form form, params Button[] buttons)
         {
-            Panel panel = new Panel { Name = "panelButtons", Dock = DockStyle.Bottom, Height = 40 };
+            Panel panel = new Panel { Name = "panelButtons", Dock = DockStyle.Bottom, Height = 40, Width = form.ClientSize.Width };
             int x = form.ClientSize.Width - 8;
             for (int i = buttons.Length - 1; i >= 0; i--)
             {
