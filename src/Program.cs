@@ -14,12 +14,7 @@ namespace Torvoza.Eip
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            string dataFile = ConfigurationManager.AppSettings["DataFile"];
-            if (string.IsNullOrWhiteSpace(dataFile))
-            {
-                dataFile = "LuckyBagRule.work.xml";
-            }
-            dataFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, dataFile);
+            string dataFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigurationManager.AppSettings["DataFile"]);
             if (!SignIn(ConfigurationManager.AppSettings["UserID"], dataFile))
             {
                 return;
