@@ -33,7 +33,6 @@ namespace Torvoza.Eip
                 return false;
             }
             GlobalObject.UserID = Convert.ToString(user["UserID"]).Trim();
-            GlobalObject.UserName = Convert.ToString(user["UserName"]).Trim();
             return true;
         }
     }

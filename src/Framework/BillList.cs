@@ -22,7 +22,7 @@ namespace Torvoza.Eip
         public void Query(Dictionary<string, object> filter)
         {
             DataTable dt = Agent.Generic.FindReport(Bill.FindReportDll, Bill.FindReportModuleID, filter);
-            if (IsAddSelectField && !dt.Columns.Contains("Select"))
+            if (IsAddSelectField)
             {
                 DataColumn column = dt.Columns.Add("Select", typeof(bool));
                 column.DefaultValue = false;
@@ -38,8 +38,8 @@ namespace Torvoza.Eip
         }
 
         /// <summary>
-        /// Appends a row for a new bill to the list (the listed columns that the list has, and idField
-        /// when it is a list column) and returns the list; null when there is no list.
+        /// Appends a row for a new bill to the list (the listed columns that the list has) and returns the
+        /// list; null when there is no list.
         /// </summary>
         public DataTable BillListAddNewRow(DataTable dt, string id, string idField, string[] columns, object[] values)
         {
@@ -48,10 +48,6 @@ namespace Torvoza.Eip
                 return null;
             }
             DataRow row = dt.NewRow();
-            if (!string.IsNullOrEmpty(idField) && dt.Columns.Contains(idField))
-            {
-                row[idField] = id;
-            }
             for (int i = 0; i < columns.Length && i < values.Length; i++)
             {
                 DataColumn column = dt.Columns[columns[i]];

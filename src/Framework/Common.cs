@@ -36,10 +36,6 @@ namespace Torvoza.Common
 
         public static int ConvertToInt(object value)
         {
-            if (value is bool)
-            {
-                return (bool)value ? 1 : 0;
-            }
             decimal d;
             if (!TryDecimal(value, out d))
             {
@@ -51,10 +47,6 @@ namespace Torvoza.Common
 
         public static bool ConvertToBool(object value)
         {
-            if (value is bool)
-            {
-                return (bool)value;
-            }
             bool b;
             if (bool.TryParse(ConvertToString(value).Trim(), out b))
             {

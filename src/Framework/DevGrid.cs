@@ -114,7 +114,7 @@ namespace Torvoza.Controls
         protected override Color CellBackColor(GridColumn column)
         {
             Color color = base.CellBackColor(column);
-            if (color.IsEmpty && allowSetEditColumnColor && OptionsBehavior.Editable && column.OptionsColumn.AllowEdit && !column.OptionsColumn.ReadOnly)
+            if (color.IsEmpty && allowSetEditColumnColor && OptionsBehavior.Editable && column.OptionsColumn.AllowEdit)
             {
                 return Color.LightYellow;
             }

@@ -56,7 +56,5 @@ namespace Torvoza.Core
     public static class GlobalObject
     {
         public static string UserID { get; set; }
-
-        public static string UserName { get; set; }
     }
 }

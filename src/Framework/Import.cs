@@ -95,7 +95,6 @@ namespace Torvoza.Eip.BillExchange
 
             btnBrowse.Click += BtnBrowse_Click;
             txtFile.TextChanged += (s, e) => LoadSheets(false);
-            txtFile.Leave += (s, e) => LoadSheets(false);
             btnOK.Click += BtnOK_Click;
         }
 
@@ -133,7 +132,6 @@ namespace Torvoza.Eip.BillExchange
                 if (dialog.ShowDialog(this) == DialogResult.OK)
                 {
                     txtFile.Text = dialog.FileName;
-                    LoadSheets(false);
                 }
             }
         }

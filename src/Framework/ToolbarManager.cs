@@ -16,7 +16,6 @@ namespace Torvoza.Controls
 
         private readonly Bar _Toolbar;
         private readonly ImageList _Images;
-        private readonly Bar _Statusbar;
         private readonly Dictionary<ToolbarItems, BarItem> _Items = new Dictionary<ToolbarItems, BarItem>();
         private readonly Dictionary<StatusbarItems, BarItem> _StatusItems = new Dictionary<StatusbarItems, BarItem>();
         //调用方要求的可用状态；无权限的按钮不论要求如何都不可用
@@ -28,11 +27,6 @@ namespace Torvoza.Controls
         {
             _Toolbar = toolbar;
             _Images = images;
-            _Statusbar = status;
-            if (_Toolbar != null && _Toolbar.ImageList == null)
-            {
-                _Toolbar.ImageList = images;
-            }
         }
 
         /// <summary>
@@ -75,8 +69,8 @@ namespace Torvoza.Controls
         {
             BarStaticItem barItem = new BarStaticItem();
             barItem.Name = "bar" + item;
-            barItem.Caption = caption ?? "";
-            (bar ?? _Statusbar).AddItem(barItem);
+            barItem.Caption = caption;
+            bar.AddItem(barItem);
             _StatusItems[item] = barItem;
             return barItem;
         }
@@ -181,7 +175,7 @@ namespace Torvoza.Controls
             BarButtonItem barItem = new BarButtonItem();
             barItem.Name = "bar" + item;
             barItem.Caption = caption;
-            barItem.ImageIndex = _Images == null ? -1 : _Images.Images.IndexOfKey(item.ToString());
+            barItem.ImageIndex = _Images.Images.IndexOfKey(item.ToString());
             if (before == null)
             {
                 _Toolbar.AddItem(barItem);

@@ -51,13 +51,8 @@ namespace Torvoza.Eip
                     {
                         label.Text = "*" + label.Text;
                     }
-                    string caption = ConvertService.ConvertToString(row["Caption"]).Trim();
-                    if (caption == "")
-                    {
-                        caption = label != null ? label.Text.TrimStart('*') : control.Name;
-                    }
                     GenericCommon.RequiredControls.Remove(control);
-                    GenericCommon.RequiredControls.Add(control, caption);
+                    GenericCommon.RequiredControls.Add(control, ConvertService.ConvertToString(row["Caption"]).Trim());
                 }
             }
         }
@@ -72,11 +67,6 @@ namespace Torvoza.Eip
                 BusinessCommon.ShowMessage("单据日期不能为空！", "");
                 return false;
             }
-            if (p.ValidatorType == ValidatorType.SavePost && !BusinessControlComm.OpenMultiplePostOperatForm(p.MainTable, p.BillID, out string err))
-            {
-                BusinessCommon.ShowMessage(err, "");
-                return false;
-            }
             if (p.ValidatorType == ValidatorType.SavePost || p.CurrentEditStatus == EditStatus.Update)
             {
                 return BusinessCommon.BillCheckIsPosed(p.MainTable, p.BillIDField, p.BillID, false);
@@ -84,21 +74,10 @@ namespace Torvoza.Eip
             return true;
         }
 
-        //日期列取日期控件绑定的列，没有绑定时取 主表_Date
+        //单据日期在 主表_Date 列（日期控件绑定的列）
         private static bool HasBillDate(ValidatorParameters p, DataTable dtMain)
         {
-            string column = p.MainTable + "_Date";
-            Control control = p.Form == null || string.IsNullOrEmpty(p.BillDateControlName) ? null : p.Form.Controls.Find(p.BillDateControlName, true).FirstOrDefault();
-            Binding binding = control == null ? null : control.DataBindings["EditValue"];
-            if (binding != null)
-            {
-                column = binding.BindingMemberInfo.BindingField;
-            }
-            if (!dtMain.Columns.Contains(column))
-            {
-                return true;
-            }
-            return ConvertService.ConvertToDateTime(dtMain.Rows[0][column]) != System.DateTime.MinValue;
+            return ConvertService.ConvertToDateTime(dtMain.Rows[0][p.MainTable + "_Date"]) != System.DateTime.MinValue;
         }
 
         //同一 TableLayoutPanel 行中左边一列的标签

@@ -11,11 +11,7 @@ namespace DevExpress.XtraBars
 {
     public delegate void ItemClickEventHandler(object sender, ItemClickEventArgs e);
 
-    public class ItemClickEventArgs : EventArgs
-    {
-        public ItemClickEventArgs(BarItem item) { Item = item; }
-        public BarItem Item { get; }
-    }
+    public class ItemClickEventArgs : EventArgs { }
 
     public class Bar : ToolStrip
     {
@@ -66,14 +62,12 @@ namespace DevExpress.XtraBars
         internal BarItemLink(Bar bar, BarItem item)
         {
             Bar = bar;
-            Item = item;
             Tool = item.CreateTool();
             Tool.Click += delegate { item.PerformClick(); };
         }
 
         internal Bar Bar { get; }
         internal ToolStripItem Tool { get; }
-        public BarItem Item { get; }
 
         /// <summary>A separator before the item.</summary>
         public bool BeginGroup
@@ -106,7 +100,7 @@ namespace DevExpress.XtraBars
         {
             if (enabled)
             {
-                ItemClick?.Invoke(this, new ItemClickEventArgs(this));
+                ItemClick?.Invoke(this, new ItemClickEventArgs());
             }
         }
 

@@ -11,15 +11,14 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraEditors.Controls
 {
-    public enum ButtonPredefines { Glyph, Close, Right, Left, Up, Down, Ellipsis, Combo, Delete, OK, Plus, Minus }
+    public enum ButtonPredefines { Combo }
 
-    public enum BorderStyles { Default, NoBorder, Simple, Flat, HotFlat, UltraFlat, Style3D, Office2003 }
+    public enum BorderStyles { Default, NoBorder }
 
     public class EditorButton
     {
-        public EditorButton() : this(ButtonPredefines.Ellipsis) { }
-        public EditorButton(ButtonPredefines kind) { Kind = kind; }
-        public ButtonPredefines Kind { get; set; }
+        public EditorButton() { }
+        public EditorButton(ButtonPredefines kind) { }
     }
 
     public class BaseContainerValidateEditorEventArgs : EventArgs
@@ -27,7 +26,6 @@ namespace DevExpress.XtraEditors.Controls
         public BaseContainerValidateEditorEventArgs(object value) { Value = value; Valid = true; }
         public object Value { get; set; }
         public bool Valid { get; set; }
-        public string ErrorText { get; set; }
     }
 
     public delegate void BaseContainerValidateEditorEventHandler(object sender, BaseContainerValidateEditorEventArgs e);
@@ -47,8 +45,6 @@ namespace DevExpress.XtraEditors.Repository
     }
 
     public class RepositoryItemTextEdit : RepositoryItem { }
-
-    public class RepositoryItemMemoEdit : RepositoryItemTextEdit { }
 
     public class RepositoryItemButtonEdit : RepositoryItemTextEdit
     {
@@ -273,8 +269,6 @@ namespace DevExpress.XtraEditors
 
         protected TextBox Box { get; }
 
-        public new RepositoryItemTextEdit Properties { get { return (RepositoryItemTextEdit)base.Properties; } }
-
         public override string Text
         {
             get { return Box == null ? base.Text : Box.Text; }
@@ -305,9 +299,7 @@ namespace DevExpress.XtraEditors
 
     public class MemoEdit : TextEdit
     {
-        public MemoEdit() : base(new RepositoryItemMemoEdit(), new TextBox { Multiline = true, AcceptsReturn = true, ScrollBars = ScrollBars.Vertical }) { }
-
-        public new RepositoryItemMemoEdit Properties { get { return (RepositoryItemMemoEdit)base.Properties; } }
+        public MemoEdit() : base(new RepositoryItemTextEdit(), new TextBox { Multiline = true, AcceptsReturn = true, ScrollBars = ScrollBars.Vertical }) { }
     }
 
     /// <summary>A date box that may be empty (EditValue null), with a button that drops down a calendar.</summary>
@@ -330,7 +322,6 @@ namespace DevExpress.XtraEditors
         public DateTime DateTime
         {
             get { return EditValue is DateTime ? (DateTime)EditValue : DateTime.MinValue; }
-            set { EditValue = value; }
         }
 
         protected override object ParseText(string text)
@@ -396,13 +387,6 @@ namespace DevExpress.XtraEditors
         public bool Checked
         {
             get { return box.Checked; }
-            set { EditValue = value; }
-        }
-
-        public override string Text
-        {
-            get { return Properties.Caption; }
-            set { Properties.Caption = value; }
         }
 
         protected override void ShowValue()

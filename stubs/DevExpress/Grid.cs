@@ -18,12 +18,12 @@ using DevExpress.XtraGrid.Views.Grid;
 
 namespace DevExpress.Data
 {
-    public enum SummaryItemType { Sum, Min, Max, Count, Average, Custom, None }
+    public enum SummaryItemType { Sum, None }
 }
 
 namespace DevExpress.Utils
 {
-    public enum EditorShowMode { Default, MouseDown, MouseUp, Click, MouseDownFocused }
+    public enum EditorShowMode { Default, Click }
 
     /// <summary>Base of the option classes: a setter that matters tells the view.</summary>
     public class BaseOptions
@@ -35,12 +35,6 @@ namespace DevExpress.Utils
             field = value;
             Changed?.Invoke();
         }
-    }
-
-    public class AppearanceObject : BaseOptions
-    {
-        Color backColor;
-        public Color BackColor { get { return backColor; } set { Set(ref backColor, value); } }
     }
 }
 
@@ -174,13 +168,12 @@ namespace DevExpress.XtraGrid
 
 namespace DevExpress.XtraGrid.Columns
 {
-    public enum FilterPopupMode { Default, List, CheckedList }
+    public enum FilterPopupMode { Default }
 
     public class OptionsColumn : BaseOptions
     {
-        bool allowEdit = true, readOnly;
+        bool allowEdit = true;
         public bool AllowEdit { get { return allowEdit; } set { Set(ref allowEdit, value); } }
-        public bool ReadOnly { get { return readOnly; } set { Set(ref readOnly, value); } }
     }
 
     public class GridColumn
@@ -194,7 +187,6 @@ namespace DevExpress.XtraGrid.Columns
         {
             OptionsColumn = new OptionsColumn { Changed = Notify };
             SummaryItem = new GridColumnSummaryItem { Changed = Notify };
-            AppearanceCell = new AppearanceObject { Changed = Notify };
         }
 
         public string FieldName { get; set; }
@@ -203,7 +195,6 @@ namespace DevExpress.XtraGrid.Columns
         public int Width { get { return width; } set { width = Math.Max(value, 2); Notify(); } }
         public OptionsColumn OptionsColumn { get; }
         public GridColumnSummaryItem SummaryItem { get; }
-        public AppearanceObject AppearanceCell { get; }
 
         internal void SetWidth(int value) { width = value; }
 
@@ -225,8 +216,6 @@ namespace DevExpress.XtraGrid.Columns
             get { return List.FirstOrDefault(c => string.Equals(c.FieldName, fieldName, StringComparison.OrdinalIgnoreCase)); }
         }
 
-        public int Count { get { return List.Count; } }
-
         public IEnumerator<GridColumn> GetEnumerator() { return List.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return List.GetEnumerator(); }
     }
@@ -234,7 +223,7 @@ namespace DevExpress.XtraGrid.Columns
 
 namespace DevExpress.XtraGrid.Views.Base
 {
-    public enum ShowFilterPanelMode { Default, ShowAlways, Never }
+    public enum ShowFilterPanelMode { Default, Never }
 
     public abstract class BaseView : Component, ISupportInitialize
     {
@@ -260,8 +249,6 @@ namespace DevExpress.XtraGrid.Views.Base
         public void BeginInit() { }
         public void EndInit() { }
     }
-
-    public abstract class ColumnView : BaseView { }
 
     public class FocusedRowChangedEventArgs : EventArgs
     {
@@ -349,7 +336,7 @@ namespace DevExpress.XtraGrid.Views.Grid
     /// Shows the rows of the bound DataTable that are not deleted and pass ActiveFilterString (a DataTable filter
     /// expression); a row handle is the index among them. Rows added through AppendRow stay shown while blank.
     /// </summary>
-    public class GridView : ColumnView
+    public class GridView : BaseView
     {
         const int Invalid = GridControl.InvalidRowHandle;
         DataTable table;
@@ -622,20 +609,6 @@ namespace DevExpress.XtraGrid.Views.Grid
             return Enumerable.Range(0, rows.Count).Where(i => selected.Contains(rows[i])).ToArray();
         }
 
-        public void SelectRow(int rowHandle)
-        {
-            DataRow row = GetDataRow(rowHandle);
-            if (row != null)
-            {
-                if (!OptionsSelection.MultiSelect)
-                {
-                    selected.Clear();
-                }
-                selected.Add(row);
-                Sync();
-            }
-        }
-
         void MoveRow(int delta, bool extend)
         {
             if (rows.Count > 0)
@@ -697,7 +670,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         bool CanEdit()
         {
             GridColumn c = FocusedColumn;
-            return focusedRow != null && c != null && OptionsBehavior.Editable && c.OptionsColumn.AllowEdit && !c.OptionsColumn.ReadOnly
+            return focusedRow != null && c != null && OptionsBehavior.Editable && c.OptionsColumn.AllowEdit
                 && table.Columns.Contains(c.FieldName);
         }
 
@@ -792,12 +765,7 @@ namespace DevExpress.XtraGrid.Views.Grid
                     return true;
                 }
                 object value = null;
-                if (e.Valid && !TryConvert(e.Value, table.Columns[column.FieldName].DataType, out value))
-                {
-                    e.Valid = false;
-                    e.ErrorText = e.ErrorText ?? "无效的值";
-                }
-                if (!e.Valid)
+                if (!e.Valid || !TryConvert(e.Value, table.Columns[column.FieldName].DataType, out value))
                 {
                     ed.BackColor = Color.MistyRose;
                     return false;
@@ -957,7 +925,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         /// <summary>The back colour of a column's cells (empty: the grid's).</summary>
         protected virtual Color CellBackColor(GridColumn column)
         {
-            return column.AppearanceCell.BackColor;
+            return Color.Empty;
         }
 
         protected void LayoutChanged()
@@ -1178,14 +1146,9 @@ namespace DevExpress.XtraGrid.Views.Grid
             }
         }
 
-        /// <summary>The footer text of a column: the total of its values (Sum) or the row count (Count).</summary>
+        /// <summary>The footer text of a column: the total of its values (Sum).</summary>
         string Summary(GridColumn c)
         {
-            SummaryItemType type = c.SummaryItem.SummaryType;
-            if (type == SummaryItemType.Count)
-            {
-                return rows.Count.ToString();
-            }
             decimal sum = 0, d;
             foreach (DataRow r in rows)
             {
@@ -1194,7 +1157,7 @@ namespace DevExpress.XtraGrid.Views.Grid
                     sum += d;
                 }
             }
-            return type == SummaryItemType.Sum ? sum.ToString("0.##") : "";
+            return sum.ToString("0.##");
         }
         #endregion
     }
