@@ -193,9 +193,14 @@ namespace LuckyBagRule.Tests
                 DevGridView bags = Bags(ui), parts = Parts(ui);
                 ui.Click(ToolbarItems.Modify);
                 Ui.Key(bags, Keys.Down);
-                Pick(ui, "新年", "FD001,FD002");
+                ui.Dialog(f => f.BeginInvoke((Action)(() =>
+                {
+                    Ui.Find<TextBox>(f, "txtFilter").Text = "zzz";
+                    Ui.Find<Button>(f, "btnOK").PerformClick();
+                    f.BeginInvoke((Action)(() => { Ui.Find<TextBox>(f, "txtFilter").Text = "新年"; Ui.Find<Button>(f, "btnOK").PerformClick(); }));
+                }))).Answer("OK");
                 Ui.Key(bags, Keys.Enter);
-                Assert.Equal("请选择一行", ui.Messages.Last());
+                Assert.Equal(new[] { "请选择一行", "请选择一行！" }, ui.Messages);
                 Assert.Equal("FD003,FD001", Rows(bags, "Goods_No"));
                 Assert.Equal("春节福袋,新年福袋A", Rows(bags, "Goods_Name"));
                 Ui.Key(bags, Keys.Down);

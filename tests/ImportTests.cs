@@ -42,33 +42,32 @@ namespace LuckyBagRule.Tests
             return Enumerable.Range(0, v.RowCount).Select(i => string.Join(" ", fields.Select(f => v.GetRowCellDisplayText(i, v.Columns[f])))).ToArray();
         }
 
-        /// <summary>导入 on a rule in effect: wrong header refused in the dialog; good rows merged, refused rows listed.</summary>
+        /// <summary>导入 on a rule in effect: a wrong header is refused and the dialog stays open for another file;
+        /// good rows merged, refused rows listed.</summary>
         [Fact]
         public void ImportMergesGoodRowsAndListsRefusedOnes()
         {
             using (Ui ui = new Ui(billID: "LB202612010001"))
             {
                 ui.Click(ToolbarItems.Modify);
-                bool shown = false, open = false;
+                bool shown = false;
+                string[] errors = null;
                 string bad = Xlsx(new object[] { "子商品货号", "福袋货号", "数量" }, new object[] { "G1002", "FD003", 2 });
+                string good = Xlsx(Head, new object[] { "FD003", "G1002", 2 }, new object[] { " fd003 ", " g1004 ", 1 },
+                    new object[] { "FD003", "G1003" }, new object[] { "FD003", "G1003", 0 }, new object[] { "FD003", "X999", 1 },
+                    new object[] { "FD003", "G9001", 1 }, new object[] { "FD001", "G1004", 1 }, new object[] { "FD003", "G1002", 3 });
                 ui.Dialog(f => f.BeginInvoke((Action)(() =>
                 {
                     Button ok = Ui.Find<Button>(f, "btnOK");
                     shown = ok.Parent.ClientRectangle.Contains(ok.Bounds);
                     Choose(bad)(f);
-                    open = f.Visible;
-                    f.Close();
-                }))).Answer("OK");
-                ui.Click(ToolbarItems.Import);
-                Assert.True(shown && open);
-                string[] errors = null;
-                ui.Dialog(Choose(Xlsx(Head, new object[] { "FD003", "G1002", 2 }, new object[] { " fd003 ", " g1004 ", 1 },
-                    new object[] { "FD003", "G1003" }, new object[] { "FD003", "G1003", 0 }, new object[] { "FD003", "X999", 1 },
-                    new object[] { "FD003", "G9001", 1 }, new object[] { "FD001", "G1004", 1 }, new object[] { "FD003", "G1002", 3 })))
+                    f.BeginInvoke(Choose(good), f);
+                }))).Answer("OK")
                   .Dialog(f => { errors = ((DataTable)Ui.Find<DataGridView>(f, "dgvError").DataSource).Rows.Cast<DataRow>().Select(r => string.Join(" ", r.ItemArray)).ToArray(); f.Close(); })
                   .Answer("OK");
                 ui.Click(ToolbarItems.Import);
-                Assert.Equal(new[] { "福袋导入", "导入文件的列与要求不符，请检查！需要的列：福袋货号,子商品货号,数量", "福袋导入", "导入错误列表", "导入成功!" }, ui.Messages);
+                Assert.True(shown);
+                Assert.Equal(new[] { "福袋导入", "导入文件的列与要求不符，请检查！需要的列：福袋货号,子商品货号,数量", "导入错误列表", "导入成功!" }, ui.Messages);
                 Assert.Equal(new[] { "FD003 G1003 0 数量不能为空!", "FD003 G1003 0 数量必须大于0!", "FD003 X999 1 该子商品货号不存在!",
                     "FD003 G9001 1 该子商品货号不存在!", "FD001 G1004 1 此单据中已存在该福袋货号!", "FD003 G1002 3 货号重复!" }, errors);
                 DevGridView bags = ui.Field<DevGridView>("gvGoodsDetail"), parts = ui.Field<DevGridView>("gvLuckyGoods");

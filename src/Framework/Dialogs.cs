@@ -190,7 +190,7 @@ namespace Torvoza.Eip.Controls
             top.Controls.Add(lblFilter);
             top.Controls.Add(txtFilter);
             gridGoods = DialogParts.NewGrid("gridGoods");
-            Button btnOK = DialogParts.NewButton("btnOK", "确定", DialogResult.OK);
+            Button btnOK = DialogParts.NewButton("btnOK", "确定", DialogResult.None);
             Button btnCancel = DialogParts.NewButton("btnCancel", "取消", DialogResult.Cancel);
             Controls.Add(gridGoods);
             Controls.Add(top);
@@ -209,9 +209,9 @@ namespace Torvoza.Eip.Controls
             };
             btnOK.Click += (s, e) =>
             {
-                if (!Pick())
+                if (Pick())
                 {
-                    DialogResult = DialogResult.None;
+                    DialogResult = DialogResult.OK;
                 }
             };
         }

@@ -87,7 +87,7 @@ namespace Torvoza.Eip.BillExchange
             Button btnBrowse = new Button { Name = "btnBrowse", Text = "浏览...", Location = new Point(368, 170), Size = new Size(80, 25) };
             Label lblSheet = new Label { Name = "lblSheet", Text = "工作表：", AutoSize = true, Location = new Point(12, 210) };
             cboSheet = new ComboBox { Name = "cboSheet", Location = new Point(90, 206), Width = 272, DropDownStyle = ComboBoxStyle.DropDownList };
-            Button btnOK = DialogParts.NewButton("btnOK", "确定", DialogResult.OK);
+            Button btnOK = DialogParts.NewButton("btnOK", "确定", DialogResult.None);
             Button btnCancel = DialogParts.NewButton("btnCancel", "取消", DialogResult.Cancel);
             Controls.AddRange(new Control[] { lblFields, lstFields, lblFile, txtFile, btnBrowse, lblSheet, cboSheet });
             Controls.Add(DialogParts.ButtonPanel(this, btnOK, btnCancel));
@@ -172,9 +172,9 @@ namespace Torvoza.Eip.BillExchange
 
         private void BtnOK_Click(object sender, EventArgs e)
         {
-            if (!CheckFile())
+            if (CheckFile())
             {
-                DialogResult = DialogResult.None;
+                DialogResult = DialogResult.OK;
             }
         }
 
