@@ -1667,7 +1667,7 @@ namespace Torvoza.Eip
                 }
                 // The workbook is written back to the same file after reading, so the spreadsheet
                 // must not be open elsewhere or opening it for write fails.
-                using (var eventFile = System.IO.File.Open(fileName, FileMode.OpenOrCreate, FileAccess.ReadWrite))
+                using (var eventFile = System.IO.File.Open(fileName, FileMode.Create, FileAccess.ReadWrite))
                 {
                     hssfworkbook.Write(eventFile);
                     eventFile.Close();

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
+using ICSharpCode.SharpZipLib.Zip;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
 using Torvoza.Controls;
@@ -29,6 +30,23 @@ namespace LuckyBagRule.Tests
             }
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
             using (FileStream f = File.Create(file)) wb.Write(f);
+            return file;
+        }
+
+        /// <summary>Stores the workbook again without compression, as a spreadsheet program may: larger than NPOI writes it.</summary>
+        static string Stored(string file)
+        {
+            byte[] packed = File.ReadAllBytes(file);
+            using (ZipInputStream zin = new ZipInputStream(new MemoryStream(packed)))
+            using (ZipOutputStream zout = new ZipOutputStream(File.Create(file)))
+            {
+                zout.SetLevel(0);
+                for (ZipEntry e; (e = zin.GetNextEntry()) != null;)
+                {
+                    zout.PutNextEntry(new ZipEntry(e.Name));
+                    zin.CopyTo(zout);
+                }
+            }
             return file;
         }
 
@@ -79,7 +97,8 @@ namespace LuckyBagRule.Tests
             }
         }
 
-        /// <summary>A lapsed rule: an imported bag already on the rule gets its components replaced.</summary>
+        /// <summary>A lapsed rule: an imported bag already on the rule gets its components replaced; the workbook
+        /// written back replaces the whole file.</summary>
         [Fact]
         public void ImportIntoLapsedRuleReplacesBagComponents()
         {
@@ -87,8 +106,13 @@ namespace LuckyBagRule.Tests
             {
                 ui.Click(ToolbarItems.Modify);
                 ui.Field<DateEdit>("dateLapseDate").EditValue = DateTime.Today.AddDays(-1);
-                ui.Dialog(Choose(Xlsx(Head, new object[] { "fd001", "G1004", 3 }, new object[] { "FD001", "G1002", 1 }))).Answer("OK");
+                string file = Stored(Xlsx(Head, new object[] { "fd001", "G1004", 3 }, new object[] { "FD001", "G1002", 1 }));
+                ui.Dialog(Choose(file)).Answer("OK");
                 ui.Click(ToolbarItems.Import);
+                using (ZipFile zip = new ZipFile(file))
+                {
+                    Assert.True(zip.TestArchive(true));
+                }
                 DevGridView bags = ui.Field<DevGridView>("gvGoodsDetail"), parts = ui.Field<DevGridView>("gvLuckyGoods");
                 Assert.Equal(new[] { "FD001", "FD002" }, Rows(bags, "Goods_No"));
                 bags.FocusedRowHandle = 0;
