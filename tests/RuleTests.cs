@@ -21,6 +21,8 @@ namespace LuckyBagRule.Tests
         public static string Id(this Ui ui) { return ui.Field<TextEdit>("txtLuckyBagRuleID").Text; }
         public static void Set(this Ui ui, string editor, object value) { ui.Field<BaseEdit>(editor).EditValue = value; }
         public static void Press(this Ui ui, string button) { ui.Field<SimpleButton>(button).PerformClick(); Application.DoEvents(); }
+        /// <summary>Types the text into an editor's box key by key, as a user does.</summary>
+        public static void TypeText(this Ui ui, string editor, string text) { TextBox box = ui.Field<BaseEdit>(editor).Controls.OfType<TextBox>().First(); box.Text = ""; foreach (char c in text) box.Text += c; }
 
         public static void Query(this Ui ui, string id = "", object from = null, object to = null)
         {
@@ -87,6 +89,7 @@ namespace LuckyBagRule.Tests
                 ui.Set("dateLapseDate", new DateTime(2027, 2, 1));
                 ui.Click(ToolbarItems.Save);
                 ui.Set("dateLapseDate", new DateTime(2027, 4, 1));
+                ui.TypeText("dateLapseDate", "2027-04-32");
                 ui.Press("btnAdd");
                 ui.Click(ToolbarItems.Save);
                 ui.Press("btnAdd");
@@ -103,6 +106,7 @@ namespace LuckyBagRule.Tests
                 Assert.Equal(4, ui.List().RowCount);
                 DataSet ds = RuleUi.Rule(id);
                 Assert.Equal("M-1 001 False", RuleUi.Rows(ds.Tables[0], "Manual_ID Operator Posted"));
+                Assert.Equal(new DateTime(2027, 4, 1), ds.Tables[0].Rows[0]["LapseDate"]);
                 Assert.Equal("FD001 新年福袋A", RuleUi.Rows(ds.Tables[1], "Goods_No Goods_Name"));
                 Assert.Equal("FD001 G1003 手套 3", RuleUi.Rows(ds.Tables[2], "LuckyBagGoods_No Goods_No Goods_Name Quantity"));
                 Assert.Equal("001/管理员", ui.Status(StatusbarItems.OperatorCaption));

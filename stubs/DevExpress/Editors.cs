@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Drawing;
+using System.Globalization;
 using System.Windows.Forms;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;
@@ -302,10 +303,12 @@ namespace DevExpress.XtraEditors
         public MemoEdit() : base(new RepositoryItemTextEdit(), new TextBox { Multiline = true, AcceptsReturn = true, ScrollBars = ScrollBars.Vertical }) { }
     }
 
-    /// <summary>A date box that may be empty (EditValue null), with a button that drops down a calendar.</summary>
+    /// <summary>A date box that may be empty (EditValue null or DBNull), with a button that drops down a calendar.</summary>
     public class DateEdit : TextEdit
     {
         readonly Button button = new Button { Dock = DockStyle.Right, Width = 18, Text = "▼", FlatStyle = FlatStyle.Flat, TabStop = false };
+        /// <summary>The value last shown: what a typed text that is not a whole date leaves in place.</summary>
+        object lastGood;
 
         public DateEdit() : base(new RepositoryItemDateEdit(), new TextBox())
         {
@@ -329,9 +332,15 @@ namespace DevExpress.XtraEditors
             DateTime d;
             if (text.Trim() == "")
             {
-                return null;
+                return DBNull.Value;
             }
-            return DateTime.TryParse(text.Trim(), out d) ? d : EditValue;
+            return DateTime.TryParseExact(text.Trim(), new[] { "yyyy-M-d", "yyyy/M/d" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out d) ? d : lastGood;
+        }
+
+        protected override void ShowValue()
+        {
+            lastGood = EditValue;
+            base.ShowValue();
         }
 
         protected override string FormatValue(object value)
