@@ -37,7 +37,7 @@ namespace LuckyBagRule.Tests
             using (Ui ui = new Ui())
             {
                 ui.Query();
-                ui.Focus(2);
+                Ui.ClickRowHeader(ui.List(), 2);
                 Assert.Equal("LB202612050001 CJ-1205 2027-01-20 2027-02-28 春节福袋", string.Join(" ", new[] { "txtLuckyBagRuleID", "txtManual_ID", "dateTakeEffectDate", "dateLapseDate", "txtRemark" }.Select(n => ui.Field<TextEdit>(n).Text)));
                 Assert.Equal("002/录入员 001/管理员", ui.Status(StatusbarItems.OperatorCaption) + " " + ui.Status(StatusbarItems.ModifyOperatorCaption));
                 Assert.Equal("FD003", RuleUi.Col(ui.Bags(), "Goods_No"));
@@ -49,7 +49,7 @@ namespace LuckyBagRule.Tests
                 Assert.Equal("LB202612010001 ", ui.Id() + " " + ui.Status(StatusbarItems.PosterCaption));
                 Assert.Equal("FD001,FD002", RuleUi.Col(ui.Bags(), "Goods_No"));
                 Assert.Equal("G1001,G1003", RuleUi.Col(ui.Comps(), "Goods_No"));
-                ui.Bags().FocusedRowHandle = 1;
+                Ui.ClickRowHeader(ui.Bags(), 1);
                 Assert.Equal("G1002,G1004", RuleUi.Col(ui.Comps(), "Goods_No"));
                 var list = ui.Field<Torvoza.Report.Core.ReportControl>("reportControl1");
                 ui.Form.Close();

@@ -104,6 +104,19 @@ namespace LuckyBagRule.Tests
             Application.DoEvents();
         }
 
+        /// <summary>Clicks the row's header (the cell left of its first column) with the mouse.</summary>
+        public static void ClickRowHeader(GridView view, int row)
+        {
+            DataGridView grid = view.GridControl.Grid;
+            System.Drawing.Rectangle cell = grid.GetCellDisplayRectangle(-1, row, false);
+            MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, cell.X + cell.Width / 2, cell.Y + cell.Height / 2, 0);
+            foreach (string on in new[] { "OnMouseDown", "OnMouseUp", "OnMouseClick" })
+            {
+                typeof(DataGridView).GetMethod(on, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { e });
+            }
+            Application.DoEvents();
+        }
+
         /// <summary>Opens the cell's editor, enters the value and leaves it.</summary>
         public static void SetCell(GridView view, int row, string field, object value)
         {

@@ -974,6 +974,16 @@ namespace DevExpress.XtraGrid.Views.Grid
                     }
                 });
             };
+            // Mono does not move the current cell on a click in a row header (and raises no cell event for it): the
+            // click focuses that row, keeping the selection the grid made
+            grid.MouseClick += delegate (object s, MouseEventArgs e)
+            {
+                DataGridView.HitTestInfo hit = grid.HitTest(e.X, e.Y);
+                if (hit.Type == DataGridViewHitTestType.RowHeader && hit.RowIndex != focused)
+                {
+                    InGrid(delegate { FocusRow(hit.RowIndex, true); });
+                }
+            };
             grid.Scroll += delegate { PlaceEditor(); PlaceFooter(); };
             grid.ColumnWidthChanged += delegate (object s, DataGridViewColumnEventArgs e)
             {
