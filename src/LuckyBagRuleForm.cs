@@ -1434,10 +1434,10 @@ namespace Torvoza.Eip
         private void gridView1_KeyPress(object sender, KeyPressEventArgs e)
         {
             DevExpress.XtraGrid.Views.Grid.GridView view = sender as DevExpress.XtraGrid.Views.Grid.GridView;
-            // Only digits are let through in the quantity column, so negatives and decimals cannot
-            // be typed.
+            // Only digits and control keys (such as Backspace) are let through in the quantity
+            // column, so negatives and decimals cannot be typed.
             string str = "0123456789";
-            if (view.FocusedColumn.FieldName == "Quantity" && str.IndexOf(e.KeyChar) < 0)
+            if (view.FocusedColumn.FieldName == "Quantity" && str.IndexOf(e.KeyChar) < 0 && !char.IsControl(e.KeyChar))
                 e.Handled = true;
         }
 
